@@ -1,0 +1,21 @@
+// Stand-in for Unity's UnityEngine: only the members that the plug-in and the game's stand-in use.
+namespace UnityEngine
+{
+    public class Object
+    {
+        public string name;
+    }
+
+    public class GameObject : Object
+    {
+    }
+
+    public class Component : Object
+    {
+        public GameObject gameObject = new GameObject();
+    }
+
+    public class MonoBehaviour : Component
+    {
+    }
+}
