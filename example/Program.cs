@@ -1,4 +1,4 @@
-// The host's part: loads the plug-in as BepInEx and Unity would, then the local player crafts as in the game.
+// The host's part: BepInEx and Unity load the plug-in, then the local player crafts.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -46,7 +46,6 @@ public static class Program
         return item;
     }
 
-    // A recipe for the named item that takes one of each named ingredient.
     public static Recipe Recipe(string name, params string[] ingredients)
     {
         Recipe recipe = new Recipe { m_item = Item(name), m_resources = new Piece.Requirement[ingredients.Length] };

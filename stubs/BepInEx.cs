@@ -6,13 +6,12 @@ namespace BepInEx
 {
     public class BepInPlugin : Attribute
     {
-        public string GUID, Name, Version;
+        public string GUID, Name;
 
         public BepInPlugin(string GUID, string Name, string Version)
         {
             this.GUID = GUID;
             this.Name = Name;
-            this.Version = Version;
         }
     }
 
@@ -41,7 +40,6 @@ namespace BepInEx.Configuration
             m_path = path;
         }
 
-        // The value is the file's "key = value" under [section], else the default.
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description)
         {
             ConfigEntry<T> entry = new ConfigEntry<T> { Value = defaultValue };

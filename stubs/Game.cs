@@ -1,4 +1,4 @@
-// Plain stand-in for the game's classes that the plug-in reads and patches; no other game logic.
+// Plain stand-in for the game's classes that the plug-in reads and patches.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -43,7 +43,7 @@ public class Recipe
 public class Player
 {
     public static Player m_localPlayer;
-    // An item's m_shared.m_name to how many of it the player holds.
+    // An item's m_shared.m_name to its count.
     public Dictionary<string, int> m_inventory = new Dictionary<string, int>();
     public HashSet<string> m_knownRecipes = new HashSet<string>();
     public HashSet<string> m_knownMaterials = new HashSet<string>();

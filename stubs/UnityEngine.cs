@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine: only the members that the plug-in and the game's stand-in use.
+// Stand-in for Unity's UnityEngine: only the members used here.
 namespace UnityEngine
 {
     public class Object
