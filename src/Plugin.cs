@@ -50,10 +50,10 @@ namespace FreePotions
             if (receita.m_item.m_itemData.m_shared == null) { return false; }
 
             string nomeDado = receita.m_item.m_itemData.m_shared.m_name;
-            string nomeVisivel = receita.m_item.gameObject != null ?
+            string nomePrefab = receita.m_item.gameObject != null ?
                 receita.m_item.gameObject.name : receita.m_item.name;
 
-            bool base_ = EhBase(nomeVisivel) || EhBase(nomeDado);
+            bool base_ = EhBase(nomePrefab) || EhBase(nomeDado);
             // A name match on the prefab or the item is enough; otherwise the recipe must come
             // from a station whose name contains "meadcauldron".
             if (!base_ && !NoCaldeirao(receita)) { return false; }
